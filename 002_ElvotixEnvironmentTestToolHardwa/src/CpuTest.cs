@@ -44,7 +44,7 @@ namespace Elvotix.Environment.TestTool.Hardware
             // Having exactly the minimum is a pass. For example, with 4 required and 4 reported
             // the result is Success, and with 3 reported it is Failure.
             var messageType = _computerInfo.ProcessorsCount < parameters.MinCoresCount
-                ? TestMessageType.Failure
+                ? TestMessageType.Error
                 : TestMessageType.Success;
 
             // There is only one pass or fail message, with the same "CPUs" title that the

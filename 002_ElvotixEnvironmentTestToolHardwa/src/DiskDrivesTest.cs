@@ -94,7 +94,7 @@ namespace Elvotix.Environment.TestTool.Hardware
                 // Free space equal to the minimum passes. With the default of 10 GB, exactly 10 GB
                 // free is a Success.
                 var messageType = systemDrive.AvailableFreeSpace < minSize
-                    ? TestMessageType.Failure
+                    ? TestMessageType.Error
                     : TestMessageType.Success;
 
                 AddMessage(messageType, messageText.ToString(), $"System drive ({systemDrive.Name})");

@@ -46,7 +46,7 @@ namespace Elvotix.Environment.TestTool.Hardware
             // Having exactly the minimum passes. Anything below it fails, with no warning level in
             // between.
             var messageType = availableSize < minSize
-                ? TestMessageType.Failure
+                ? TestMessageType.Error
                 : TestMessageType.Success;
 
             AddMessage(messageType, messageText.ToString(), "Physical memory (RAM)");

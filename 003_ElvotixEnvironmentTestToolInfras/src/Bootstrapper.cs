@@ -88,13 +88,14 @@ namespace Elvotix.Environment.TestTool.Infrastructure
                        .ConfigureLogging(
                            (context, logging) =>
                            {
-                               // Removes the default providers so that only the event log and NLog
-                               // receive messages.
+                               // Removes the default providers so that only the event log (on
+                               // Windows, where it exists) and NLog receive messages.
                                logging.ClearProviders();
                                // Trace lets every level through here; filtering is left to each
                                // provider's own configuration.
                                logging.SetMinimumLevel(LogLevel.Trace);
-                               logging.AddEventLog();
+                               if (OperatingSystem.IsWindows())
+                                   logging.AddEventLog();
 
                                // The NLog section must be in configuration before this runs; the
                                // files added above provide it.

@@ -277,7 +277,7 @@ namespace Elvotix.Environment.TestTool.Database
                 }
             }
 
-            AddMessage(canCreate == true ? TestMessageType.Passed : TestMessageType.Failed, DisplayPermission("Create", canCreate), nameof(Schema) + " permissions");
+            AddMessage(canCreate == true ? TestMessageType.Success : TestMessageType.Error, DisplayPermission("Create", canCreate), nameof(Schema) + " permissions");
 
             return Task.CompletedTask;
         }
@@ -367,7 +367,7 @@ namespace Elvotix.Environment.TestTool.Database
                               && canInsert == true
                               && canUpdate == true
                               && canDelete == true;
-            AddMessage(passed ? TestMessageType.Passed : TestMessageType.Failed, output.ToString(), "Table" + " permissions");
+            AddMessage(passed ? TestMessageType.Success : TestMessageType.Error, output.ToString(), "Table" + " permissions");
         }
 
         private async Task<bool> CheckTableSelectPermissions(SqlConnection connection, string tableName,
@@ -508,7 +508,7 @@ namespace Elvotix.Environment.TestTool.Database
                 .Append(DisplayPermission("Execute", canExecute));
 
             var passed = canCreate == true && canExecute == true;
-            AddMessage(passed ? TestMessageType.Passed : TestMessageType.Failed, output.ToString(),
+            AddMessage(passed ? TestMessageType.Success : TestMessageType.Error, output.ToString(),
                 nameof(StoredProcedure).Humanize(LetterCasing.Title) + " permissions");
         }
 

@@ -205,13 +205,13 @@ internal sealed class TestSessionPdfReportBuilder
                     case Domain.Enums.TestMessageType.Information:
                         cell.Paragraphs.Add(InformationImage);
                         break;
-                    case Domain.Enums.TestMessageType.Pass:
+                    case Domain.Enums.TestMessageType.Success:
                         cell.Paragraphs.Add(PassedImage);
                         break;
                     case Domain.Enums.TestMessageType.Warning:
                         cell.Paragraphs.Add(WarningImage);
                         break;
-                    case Domain.Enums.TestMessageType.Fail:
+                    case Domain.Enums.TestMessageType.Error:
                         cell.Paragraphs.Add(FailedImage);
                         break;
                     case Domain.Enums.TestMessageType.Abort:

@@ -79,7 +79,7 @@ namespace Elvotix.Environment.TestTool.Platform.Hosting
         {
             // Falls back to standalone workstation when wmic gives no value. The raw integer is
             // cast unchecked, so an unknown value yields an undefined enum member.
-            var result = DomainRole.Standalone_Workstation;
+            var result = DomainRole.StandaloneWorkstation;
             // Passes itself as the environment, so the PATH change made for the query goes through
             // this instance's variable methods.
             if (WmiHelpers.GetWmiValues(_processLauncher, this, _appInfo.BasePath, ComputerSystemComponent, DomainRoleKey).TryGetValue(DomainRoleKey, out var value))

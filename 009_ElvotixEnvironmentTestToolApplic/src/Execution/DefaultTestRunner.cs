@@ -137,7 +137,7 @@ namespace Elvotix.Environment.TestTool.Application.Execution
         }
 
         /// <summary>
-        /// Precedence is Inconclusive, then Error, then Warning; one inconclusive message outranks
+        /// Precedence is Abort, then Error, then Warning; one abort message outranks
         /// any errors. No messages means Passed.
         /// </summary>
         private static TestOutcome GetTestOutcome(TestResponse testResponse)
@@ -146,9 +146,9 @@ namespace Elvotix.Environment.TestTool.Application.Execution
 
             var messages = testResponse.Messages;
 
-            if (messages.Any(message => message.Type == TestMessageType.Inconclusive))
+            if (messages.Any(message => message.Type == TestMessageType.Abort))
             {
-                outcome = TestOutcome.Inconclusive;
+                outcome = TestOutcome.Aborted;
             }
             else if (messages.Any(message => message.Type == TestMessageType.Error))
             {
@@ -156,7 +156,7 @@ namespace Elvotix.Environment.TestTool.Application.Execution
             }
             else if (messages.Any(message => message.Type == TestMessageType.Warning))
             {
-                outcome = TestOutcome.PassedWithWarning;
+                outcome = TestOutcome.Warning;
             }
             else
             {

@@ -38,14 +38,14 @@ namespace Elvotix.Environment.TestTool.Application.Execution
         {
             _logger.LogDebug(3000, "Starting to run test session '{Session}'", session.Name);
 
-            session.State = TestSessionState.Active;
+            session.State = TestSessionState.InProgress;
             // Materialised once so the reset loop and the runner see the same test case instances.
             var testSuite = session.TestSuite.ToArray();
             foreach (var testCase in testSuite)
             {
                 // Clears results from a previous run of the same session before any test starts.
                 testCase.Result = null;
-                testCase.State = TestRunState.Inactive;
+                testCase.State = TestRunState.Pending;
             }
 
             var recorder = new TestCaseResultAggregator();
@@ -95,7 +95,7 @@ namespace Elvotix.Environment.TestTool.Application.Execution
 
             void ITestRunRecorder.RecordStart(TestCase testCase)
             {
-                testCase.State = TestRunState.Active;
+                testCase.State = TestRunState.InProgress;
             }
 
             void ITestRunRecorder.RecordEnd(TestCase testCase, TestCaseResult result)

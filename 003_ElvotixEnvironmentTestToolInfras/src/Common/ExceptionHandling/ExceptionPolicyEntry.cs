@@ -50,7 +50,7 @@ namespace Elvotix.Environment.TestTool.Infrastructure.Common.ExceptionHandling
                 var handleResult = handler.Handle(exception);
                 switch (handleResult)
                 {
-                    case ExceptionHandleResult.Rethrow:
+                    case ExceptionHandleResult.ReThrow:
                         return false;
                     case ExceptionHandleResult.Handled:
                         return true;

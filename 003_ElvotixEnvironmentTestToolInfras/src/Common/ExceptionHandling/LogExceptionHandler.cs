@@ -47,7 +47,7 @@ namespace Elvotix.Environment.TestTool.Infrastructure.Common.ExceptionHandling
                 _logger.LogWarning(logException, "An unhandled error occured in log action.");
             }
 
-            return ExceptionHandleResult.Continue;
+            return ExceptionHandleResult.NextHandler;
         }
 
         private static void DefaultLogAction(ILogger logger, Exception exception)

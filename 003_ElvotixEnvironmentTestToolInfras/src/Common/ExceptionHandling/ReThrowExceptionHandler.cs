@@ -10,6 +10,6 @@ namespace Elvotix.Environment.TestTool.Infrastructure.Common.ExceptionHandling
     {
         public static readonly ReThrowExceptionHandler Instance = new ReThrowExceptionHandler();
 
-        public ExceptionHandleResult Handle(Exception exception) => ExceptionHandleResult.Rethrow;
+        public ExceptionHandleResult Handle(Exception exception) => ExceptionHandleResult.ReThrow;
     }
 }
