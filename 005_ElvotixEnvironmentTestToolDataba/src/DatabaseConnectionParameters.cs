@@ -27,7 +27,7 @@ namespace Elvotix.Environment.TestTool.Database
         {
             // The port is set through the property rather than the field so the initial value goes
             // through SetProperty like any later edit.
-            Port = 1443;
+            Port = 1433;
         }
 
         public string Server
@@ -65,8 +65,8 @@ namespace Elvotix.Environment.TestTool.Database
         /// </summary>
         public SqlConnectionStringBuilder ToConnectionString()
         {
-            // DataSource uses the "server,port" form, e.g. Server "db01" and Port 1443 give
-            // "db01,1443".
+            // DataSource uses the "server,port" form, e.g. Server "db01" and Port 1433 give
+            // "db01,1433".
             SqlConnectionStringBuilder connectionString = new SqlConnectionStringBuilder
             {
                 DataSource = $"{Server},{Port}"
