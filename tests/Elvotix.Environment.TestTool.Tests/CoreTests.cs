@@ -19,10 +19,20 @@ namespace Elvotix.Environment.TestTool.Tests
 {
     public class CoreTests
     {
+        /// <summary>
+        /// Keeps the Hardware plug-in and its suite entries of the shipped settings.
+        /// </summary>
+        private static void HardwareOnly(JObject settings, bool runInParallel = false)
+        {
+            settings["RunInParallel"] = runInParallel;
+            settings["TestSources"] = new JArray(typeof(CpuTest).Assembly.GetName().Name);
+            settings["TestSuite"] = new JArray(settings["TestSuite"].Where(entry => entry["Id"].ToString().StartsWith(typeof(CpuTest).Namespace + ".")));
+        }
+
         [Fact]
         public async Task Discovery_follows_the_suite_order_and_binds_its_parameters()
         {
-            using var host = TestHost.Create();
+            using var host = TestHost.Create(settings => HardwareOnly(settings));
 
             var testCases = await host.DiscoverAsync();
 
@@ -38,7 +48,7 @@ namespace Elvotix.Environment.TestTool.Tests
         [InlineData(true, typeof(ParallelTestRunner))]
         public async Task A_session_runs_every_case_to_an_outcome_taken_from_its_messages(bool runInParallel, Type runnerType)
         {
-            using var host = TestHost.Create(settings => settings["RunInParallel"] = runInParallel);
+            using var host = TestHost.Create(settings => HardwareOnly(settings, runInParallel));
             var testCases = await host.DiscoverAsync();
             ((CpuParameters) testCases.Find<CpuTest>().Parameters).MinCoresCount = 100000;
 
@@ -56,7 +66,7 @@ namespace Elvotix.Environment.TestTool.Tests
         [Fact]
         public async Task A_cancelled_session_aborts_its_tests()
         {
-            using var host = TestHost.Create();
+            using var host = TestHost.Create(settings => HardwareOnly(settings));
 
             var result = await host.RunAsync(await host.DiscoverAsync(), new CancellationToken(true));
 
@@ -82,7 +92,7 @@ namespace Elvotix.Environment.TestTool.Tests
         [Fact]
         public async Task Edited_parameters_reach_the_case_only_when_accepted_and_are_saved_and_rediscovered()
         {
-            using var host = TestHost.Create();
+            using var host = TestHost.Create(settings => HardwareOnly(settings));
             var testCases = await host.DiscoverAsync();
             var parameters = (CpuParameters) testCases.Find<CpuTest>().Parameters;
             var trackers = host.Services.GetRequiredService<ITestParametersChangeTrackerProvider>();
@@ -109,7 +119,7 @@ namespace Elvotix.Environment.TestTool.Tests
         [Fact]
         public void The_exception_policy_handles_test_exceptions_and_rethrows_the_rest()
         {
-            using var host = TestHost.Create();
+            using var host = TestHost.Create(settings => HardwareOnly(settings));
             var policy = host.Services.GetRequiredService<IExceptionPolicy>();
 
             Assert.True(policy.HandleException(new TestException("handled")));
