@@ -24,8 +24,8 @@ namespace Elvotix.Environment.TestTool.Connectivity
             // Machines whose domain role is Backup or Primary default to sending requests; every
             // other role defaults to listening.
             var clientDefault =
-                environment.DomainRole == DomainRole.Backup ||
-                environment.DomainRole == DomainRole.Primary;
+                environment.DomainRole == DomainRole.BackupDomainController ||
+                environment.DomainRole == DomainRole.PrimaryDomainController;
             Mode = clientDefault ? ConnectivityMode.Client : ConnectivityMode.Server;
             DomainName = environment.Domain;
             // The timeout is carried as a DateTime whose time of day is the duration, so MinValue

@@ -50,7 +50,9 @@ namespace Elvotix.Environment.TestTool.Connectivity
                     return ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork;
                 })
                 .ToList();
-            list.Add(IPAddress.Loopback);
+            // Where the host name itself resolves to loopback (as on many Linux hosts), it is not
+            // added twice, since binding the same endpoint twice fails.
+            if (!list.Contains(IPAddress.Loopback)) list.Add(IPAddress.Loopback);
             return list;
         }
 

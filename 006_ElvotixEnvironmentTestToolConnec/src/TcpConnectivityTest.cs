@@ -54,7 +54,7 @@ namespace Elvotix.Environment.TestTool.Connectivity
             }
 
             var tasks = new List<Task>(2);
-            if (parameters.Mode == ConnectivityTestMode.ClientMode)
+            if (parameters.Mode == ConnectivityMode.Client)
             {
                 if (parameters.TestTcp)
                 {
