@@ -471,9 +471,8 @@ internal sealed class TestSessionPdfReportBuilder
         legendTable.Margin = new MarginInfo(2, 0, 0, 20);
         cell.Paragraphs.Add(legendTable);
 
-        // This builds a duration table from a fixed 10 seconds rather than a session value, and
-        // the table is added to the third cell of the summary row.
-        var durationTable = CreateDurationTable(TimeSpan.FromSeconds(10));
+        // The session's duration, added to the third cell of the summary row.
+        var durationTable = CreateDurationTable(_result.Duration);
         durationTable.Margin = new MarginInfo(0, 0, 0, 10);
         cell = row.Cells.Add();
         cell.VerticalAlignment = VerticalAlignment.Top;
