@@ -7,7 +7,7 @@ using Elvotix.Environment.TestTool.Connectivity;
 namespace Elvotix.Environment.TestTool.UI.Converters
 {
     /// <summary>
-    /// Shows certificate fields only in certificate mode when the secure certificate option is off.
+    /// Shows certificate fields only in server mode when the embedded certificate option is off.
     /// </summary>
     internal sealed class CertificateFieldsVisibilityConverter : IMultiValueConverter
     {
@@ -25,12 +25,12 @@ namespace Elvotix.Environment.TestTool.UI.Converters
                 return DependencyProperty.UnsetValue;
             }
 
-            if (values[1] is not bool useCertSecure)
+            if (values[1] is not bool useEmbeddedCertificate)
             {
                 return DependencyProperty.UnsetValue;
             }
 
-            return connectivityMode == ConnectivityMode.Certificate && !useCertSecure
+            return connectivityMode == ConnectivityMode.Server && !useEmbeddedCertificate
                 ? Visibility.Visible
                 : Visibility.Collapsed;
         }

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Elvotix.Environment.TestTool.UI.Common.Utilities;
 using Elvotix.Environment.TestTool.UI.Common.WeakEventManagers;
-using Elvotix.Environment.TestTool.UI.Common.WeakEventManagers.UIElementWeakEventManagers;
+using static Elvotix.Environment.TestTool.UI.Common.WeakEventManagers.UIElementWeakEventManagers;
 
 namespace Elvotix.Environment.TestTool.UI.Common.Interactivity.Assists
 {

@@ -9,7 +9,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using Elvotix.Environment.TestTool.UI.Common.Utilities;
-using Elvotix.Environment.TestTool.UI.Common.WeakEventManagers.UIElementWeakEventManagers;
+using static Elvotix.Environment.TestTool.UI.Common.WeakEventManagers.UIElementWeakEventManagers;
 using Microsoft.Xaml.Behaviors;
 
 namespace Elvotix.Environment.TestTool.UI.Common.Interactivity.Behaviors

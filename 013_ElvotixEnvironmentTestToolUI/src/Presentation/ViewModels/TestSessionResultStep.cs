@@ -83,7 +83,7 @@ namespace Elvotix.Environment.TestTool.UI.Presentation.ViewModels
             // saving.
             if (!_wasExported) // If the test report was not exported, ask if the user wants to save it.
             {
-                var dialogResult = await DialogService.ShowConfirmationAsync("Confirmation", "Do you want to save test results?");
+                var dialogResult = await DialogService.ShowConfirmationAsync("Confirmation", "Do you want to save test results?", true);
                 if (dialogResult is null)
                 {
                     return false; // User doesn't want to close the window.

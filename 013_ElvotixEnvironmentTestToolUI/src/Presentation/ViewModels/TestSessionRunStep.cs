@@ -177,9 +177,9 @@ namespace Elvotix.Environment.TestTool.UI.Presentation.ViewModels
         private void OnTestCasePropertyChanged(object? sender, PropertyChangedEventArgs e)
         {
             var testCase = (TestCase) sender!;
-            if (testCase.State == TestRunState.Executed)
+            if (testCase.State == TestRunState.Completed)
             {
-                // Counts only transitions into Executed; a test that reports Executed twice would
+                // Counts only transitions into Completed; a test that reports Completed twice would
                 // be counted twice.
                 CompletedTestsCount++;
             }

@@ -42,9 +42,19 @@ namespace Elvotix.Environment.TestTool.UI.Services.Dialogs
             ResolveDialogService(name).Show(name, parameters, callback);
         }
 
+        public void Show(string name, IDialogParameters parameters, Action<IDialogResult> callback, string windowName)
+        {
+            ResolveDialogService(name).Show(name, parameters, callback, windowName);
+        }
+
         public void ShowDialog(string name, IDialogParameters parameters, Action<IDialogResult> callback)
         {
             ResolveDialogService(name).ShowDialog(name, parameters, callback);
+        }
+
+        public void ShowDialog(string name, IDialogParameters parameters, Action<IDialogResult> callback, string windowName)
+        {
+            ResolveDialogService(name).ShowDialog(name, parameters, callback, windowName);
         }
         
         private IDialogService ResolveDialogService(string name)

@@ -21,6 +21,19 @@ namespace Elvotix.Environment.TestTool.UI.Services.Dialogs
             ((IDialogService)this).ShowDialog(name, parameters, callback);
         }
 
+        /// <summary>
+        /// A file picker needs no hosting window, so windowName is not used.
+        /// </summary>
+        void IDialogService.Show(string name, IDialogParameters parameters, Action<IDialogResult> callback, string windowName)
+        {
+            ((IDialogService)this).ShowDialog(name, parameters, callback);
+        }
+
+        void IDialogService.ShowDialog(string name, IDialogParameters parameters, Action<IDialogResult> callback, string windowName)
+        {
+            ((IDialogService)this).ShowDialog(name, parameters, callback);
+        }
+
         void IDialogService.ShowDialog(string name, IDialogParameters parameters, Action<IDialogResult> callback)
         {
             FileDialog fileDialog = CreateFileDialog();

@@ -6,7 +6,7 @@ namespace Elvotix.Environment.TestTool.UI.Services.Dialogs
     /// <summary>
     /// Defines a file dialog service to manage file browsing dialogs.
     /// </summary>
-    public interface IFileDialogService
+    public interface IFileDialogService : IDialogService
     {
         /// <summary>
         /// Show a file browsing dialog box asynchronously.

@@ -44,6 +44,19 @@ namespace Elvotix.Environment.TestTool.UI.Services.Dialogs
             ShowDialogInternal(name, parameters, callback, true);
         }
 
+        /// <summary>
+        /// Every dialog is hosted in the one registered IDialogWindow, so windowName is not used.
+        /// </summary>
+        public void Show(string name, IDialogParameters parameters, Action<IDialogResult> callback, string windowName)
+        {
+            ShowDialogInternal(name, parameters, callback, false);
+        }
+
+        public void ShowDialog(string name, IDialogParameters parameters, Action<IDialogResult> callback, string windowName)
+        {
+            ShowDialogInternal(name, parameters, callback, true);
+        }
+
         private void ShowDialogInternal(string dialogName, IDialogParameters parameters, Action<IDialogResult> callback, bool isModal)
         {
             // A token that is already cancelled skips creating a dialog entirely and reports
