@@ -14,10 +14,14 @@ namespace Elvotix.Environment.TestTool.UI.Presentation.ViewModels
     /// </summary>
     public class TestSessionResultExportViewModel : DialogViewModelBase
     {
-        public TestSessionResultExportViewModel(IEnumerable<ITestSessionExporter> exporters)
+        public TestSessionResultExportViewModel(IEnumerable<ITestSessionExporter> exporters, IDialogService dialogService)
         {
             Exporters = exporters ?? throw new ArgumentNullException(nameof(exporters));
+            // The report's file is chosen with the save-file picker registered in the dispatcher.
+            FileDialogService = (dialogService as IDialogServiceDispatcher)?.DialogServices[KnownDialogs.SaveFile] as IFileDialogService;
         }
+
+        public IFileDialogService? FileDialogService { get; }
 
         public TestSessionResultExportOptions? Options
         {

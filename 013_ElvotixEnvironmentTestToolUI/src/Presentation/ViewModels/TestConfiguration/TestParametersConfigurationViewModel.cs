@@ -18,10 +18,15 @@ namespace Elvotix.Environment.TestTool.UI.Presentation.ViewModels.TestConfigurat
         private readonly ITestParametersChangeTrackerProvider _changeTrackerProvider;
         private ITestParametersChangeTracker? _changeTracker;
 
-        public TestParametersConfigurationViewModel(ITestParametersChangeTrackerProvider changeTrackerProvider)
+        public TestParametersConfigurationViewModel(ITestParametersChangeTrackerProvider changeTrackerProvider, IDialogService dialogService)
         {
             _changeTrackerProvider = changeTrackerProvider ?? throw new ArgumentNullException(nameof(changeTrackerProvider));
+            // The file pickers are registered in the dialog dispatcher; file fields browse with the
+            // open-file one.
+            FileDialogService = (dialogService as IDialogServiceDispatcher)?.DialogServices[KnownDialogs.OpenFile] as IFileDialogService;
         }
+
+        public IFileDialogService? FileDialogService { get; }
 
         public TestCase TestCase
         {
