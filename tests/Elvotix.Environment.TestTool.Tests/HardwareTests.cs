@@ -20,5 +20,30 @@ namespace Elvotix.Environment.TestTool.Tests
             Assert.Equal(TestOutcome.Failed, failed.Outcome);
             Assert.Contains(passed.Messages, message => message.Text.Contains($"Cores: {System.Environment.ProcessorCount}"));
         }
+
+        [Fact]
+        public async Task Memory_minimum_above_this_machines_memory_fails()
+        {
+            using var host = TestHost.Create();
+
+            var passed = await host.RunTestAsync<MemoryTest, MemoryParameters>(parameters => parameters.MinMemorySize = 0.5);
+            var failed = await host.RunTestAsync<MemoryTest, MemoryParameters>(parameters => parameters.MinMemorySize = 1000000);
+
+            Assert.Equal(TestOutcome.Passed, passed.Outcome);
+            Assert.Equal(TestOutcome.Failed, failed.Outcome);
+        }
+
+        [Fact]
+        public async Task Disk_drives_lists_this_machines_root_drive()
+        {
+            using var host = TestHost.Create();
+
+            var result = await host.RunTestAsync<DiskDrivesTest, DriveInfoParameters>();
+
+            // Off Windows no drive is the system drive, so the test warns.
+            Assert.Equal(TestOutcome.Warning, result.Outcome);
+            Assert.Contains(result.Messages, message => message.Title == "Found disk drives" && message.Text.Contains(System.Environment.NewLine + "/\t"));
+            Assert.Contains(result.Messages, message => message.Text == "System drive is missing or unavailable");
+        }
     }
 }
