@@ -38,7 +38,7 @@ namespace Elvotix.Environment.TestTool.Tests
 
             Assert.Equal(new[] { typeof(CpuTest), typeof(MemoryTest), typeof(DiskDrivesTest) }, testCases.Select(testCase => testCase.TestInfo.TestType));
             Assert.Equal(new[] { 1, 2, 3 }, testCases.Select(testCase => testCase.Order));
-            Assert.Single(testCases.Select(testCase => testCase.TestInfo.Category).Distinct());
+            Assert.Equal("Hardware", Assert.Single(testCases.Select(testCase => testCase.TestInfo.Category).Distinct()).Title);
             Assert.Equal(2, ((CpuParameters) testCases.Find<CpuTest>().Parameters).MinCoresCount);
             Assert.Equal(4, ((MemoryParameters) testCases.Find<MemoryTest>().Parameters).MinMemorySize);
         }
