@@ -85,8 +85,12 @@ namespace Elvotix.Environment.TestTool.Database
                         }
 
                         // The open must run inside the impersonated context so integrated security
-                        // presents the impersonated account rather than the process account.
-                        await _identityService.RunImpersonatedAsync(impersonationIdentity, () => connection.OpenAsync(cancellationToken));
+                        // presents the impersonated account rather than the process account. The
+                        // identity and its token are released once it has run.
+                        using (impersonationIdentity)
+                        {
+                            await _identityService.RunImpersonatedAsync(impersonationIdentity, () => connection.OpenAsync(cancellationToken));
+                        }
 
                         break;
 

@@ -84,9 +84,13 @@ namespace Elvotix.Environment.TestTool.Database
                         var identity = _identityService.LogonUser(userDomain, userName, parameters.Connection.Password);
 
                         // Only the open runs under the other user's token; the SMO calls and test
-                        // commands that follow run on the connection it opened.
-                        await _identityService.RunImpersonatedAsync(identity,
-                            () => connection.OpenAsync(cancellationToken));
+                        // commands that follow run on the connection it opened. The identity and
+                        // its token are released once it has run.
+                        using (identity)
+                        {
+                            await _identityService.RunImpersonatedAsync(identity,
+                                () => connection.OpenAsync(cancellationToken));
+                        }
                         break;
                 }
 

@@ -60,9 +60,10 @@ namespace Elvotix.Environment.TestTool.Connectivity
         protected override async Task ExecuteAsync(HttpConnectivityParameters parameters, CancellationToken cancellationToken = default)
         {
             // With no timeout, the token can never be cancelled.
-            var timeoutCancellationToken = CancellationToken.None;
-            if (parameters.Timeout != null)
-                timeoutCancellationToken = new CancellationTokenSource(parameters.Timeout.Value.TimeOfDay).Token;
+            using var timeoutCancellationTokenSource = parameters.Timeout != null
+                ? new CancellationTokenSource(parameters.Timeout.Value.TimeOfDay)
+                : null;
+            var timeoutCancellationToken = timeoutCancellationTokenSource?.Token ?? CancellationToken.None;
 
             // At most one task per protocol. Both run at the same time, and each records its own
             // result instead of throwing.
@@ -93,15 +94,15 @@ namespace Elvotix.Environment.TestTool.Connectivity
         {
             try
             {
-                var client = new HttpClient
+                using var client = new HttpClient
                 {
                     // We manage timeout ourselves
                     Timeout = Timeout.InfiniteTimeSpan
                 };
 
-                var ct = CancellationTokenSource
-                    .CreateLinkedTokenSource(cancellationToken, timeoutCancellationToken)
-                    .Token;
+                using var linkedCancellationTokenSource = CancellationTokenSource
+                    .CreateLinkedTokenSource(cancellationToken, timeoutCancellationToken);
+                var ct = linkedCancellationTokenSource.Token;
                 var response = await client.GetStringAsync($"http://{parameters.DomainName}:{parameters.HttpPort}", ct);
                 if (string.Equals(response, "Hello, World!", StringComparison.Ordinal))
                     AddSuccessMessage("Succeeded", "HTTP");
@@ -143,9 +144,9 @@ namespace Elvotix.Environment.TestTool.Connectivity
             var notificationFeature = webHost.Services.GetRequiredService<IWebHostLifetimeNotificationFeature>();
             try
             {
-                var ct = CancellationTokenSource
-                    .CreateLinkedTokenSource(cancellationToken, timeoutCancellationToken, notificationFeature.StopRequested)
-                    .Token;
+                using var linkedCancellationTokenSource = CancellationTokenSource
+                    .CreateLinkedTokenSource(cancellationToken, timeoutCancellationToken, notificationFeature.StopRequested);
+                var ct = linkedCancellationTokenSource.Token;
                 // Three things end the run: the caller's token, the timeout, or the first request
                 // being served. The checks that follow tell these apart.
                 await webHost.RunAsync(ct);
@@ -228,7 +229,8 @@ namespace Elvotix.Environment.TestTool.Connectivity
                 request.ServerCertificateValidationCallback += OnServerCertificateValidation;
 
 
-                var ct = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, timeoutCancellationToken).Token;
+                using var linkedCancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, timeoutCancellationToken);
+                var ct = linkedCancellationTokenSource.Token;
                 var response = await request.GetStringAsync(ct);
                 if (string.Equals(response, "Hello, World!", StringComparison.Ordinal))
                     AddSuccessMessage("Succeeded", "HTTPS");
@@ -275,9 +277,9 @@ namespace Elvotix.Environment.TestTool.Connectivity
             var notificationFeature = webHost.Services.GetRequiredService<IWebHostLifetimeNotificationFeature>();
             try
             {
-                var ct = CancellationTokenSource
-                    .CreateLinkedTokenSource(cancellationToken, timeoutCancellationToken, notificationFeature.StopRequested)
-                    .Token;
+                using var linkedCancellationTokenSource = CancellationTokenSource
+                    .CreateLinkedTokenSource(cancellationToken, timeoutCancellationToken, notificationFeature.StopRequested);
+                var ct = linkedCancellationTokenSource.Token;
                 await webHost.RunAsync(ct);
                 if (cancellationToken.IsCancellationRequested)
                     AddAbortMessage("The server was stopped", "HTTPS");

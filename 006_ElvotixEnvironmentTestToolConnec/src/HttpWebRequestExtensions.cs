@@ -55,9 +55,8 @@ namespace Elvotix.Environment.TestTool.Connectivity
             if (responseStream == null) return string.Empty;
 
             using var streamReader = new StreamReader(responseStream);
-            // This is a synchronous read of the whole body and blocks the calling thread until the
-            // stream ends.
-            return streamReader.ReadToEnd();
+            // The body is read with the caller's token, so a timeout also ends a stalled body.
+            return await streamReader.ReadToEndAsync(cancellationToken).ConfigureAwait(false);
         }
     }
 }

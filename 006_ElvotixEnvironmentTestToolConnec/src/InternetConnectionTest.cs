@@ -33,8 +33,8 @@ namespace Elvotix.Environment.TestTool.Connectivity
                 {
                     var url = new Uri(website, UriKind.Absolute);
                     // ResponseHeadersRead lets the call finish once headers arrive, so the body is
-                    // never downloaded.
-                    await client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead, cancellationToken);
+                    // never downloaded; disposing the response releases the connection.
+                    using var response = await client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead, cancellationToken);
                     AddSuccessMessage("Connection succeeded", website);
                 }
                 catch (Exception ex) when (!IsCancelledException(ex))

@@ -46,12 +46,10 @@ namespace Elvotix.Environment.TestTool.Connectivity
         {
             // Without a timeout this token never fires. Only the time-of-day part of Timeout is
             // used as the delay, so 00:00:30 means thirty seconds.
-            var timeoutCancellationToken = CancellationToken.None;
-            if (parameters.Timeout != null)
-            {
-                timeoutCancellationToken =
-                    new CancellationTokenSource(parameters.Timeout.Value.TimeOfDay).Token;
-            }
+            using var timeoutCancellationTokenSource = parameters.Timeout != null
+                ? new CancellationTokenSource(parameters.Timeout.Value.TimeOfDay)
+                : null;
+            var timeoutCancellationToken = timeoutCancellationTokenSource?.Token ?? CancellationToken.None;
 
             var tasks = new List<Task>(2);
             if (parameters.Mode == ConnectivityMode.Client)
@@ -128,9 +126,10 @@ namespace Elvotix.Environment.TestTool.Connectivity
                     {
                         if (networkStream.CanRead)
                         {
-                            CancellationToken operationCancellationToken =
+                            using CancellationTokenSource operationCancellationTokenSource =
                                 CancellationTokenSource.CreateLinkedTokenSource(cancellationToken,
-                                    timeoutCancellationToken).Token;
+                                    timeoutCancellationToken);
+                            CancellationToken operationCancellationToken = operationCancellationTokenSource.Token;
 
                             // A single read can return a partial message, and then the ordinal
                             // compare fails and a warning is reported. If the server closes
@@ -210,8 +209,9 @@ namespace Elvotix.Environment.TestTool.Connectivity
                 // StopRequested is linked in here so that the first client served ends RunAsync.
                 // Neither cancellation flag is set in that case, which is how it is told apart as
                 // a success.
-                CancellationToken compoundCancellationToken = CancellationTokenSource.CreateLinkedTokenSource(
-                    cancellationToken, timeoutCancellationToken, notificationFeature.StopRequested).Token;
+                using CancellationTokenSource compoundCancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(
+                    cancellationToken, timeoutCancellationToken, notificationFeature.StopRequested);
+                CancellationToken compoundCancellationToken = compoundCancellationTokenSource.Token;
 
                 await webHost.RunAsync(compoundCancellationToken);
 
@@ -257,9 +257,10 @@ namespace Elvotix.Environment.TestTool.Connectivity
                     {
                         if (networkStream.CanWrite)
                         {
-                            CancellationToken operationCancellationToken =
+                            using CancellationTokenSource operationCancellationTokenSource =
                                 CancellationTokenSource.CreateLinkedTokenSource(cancellationToken,
-                                    timeoutCancellationToken).Token;
+                                    timeoutCancellationToken);
+                            CancellationToken operationCancellationToken = operationCancellationTokenSource.Token;
 
                             byte[] requestData = Encoding.UTF8.GetBytes("Environment Test Tool");
                             await networkStream.WriteAsync(requestData, 0, requestData.Length,
@@ -343,8 +344,9 @@ namespace Elvotix.Environment.TestTool.Connectivity
 
             try
             {
-                CancellationToken compoundCancellationToken = CancellationTokenSource.CreateLinkedTokenSource(
-                    cancellationToken, timeoutCancellationToken, notificationFeature.StopRequested).Token;
+                using CancellationTokenSource compoundCancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(
+                    cancellationToken, timeoutCancellationToken, notificationFeature.StopRequested);
+                CancellationToken compoundCancellationToken = compoundCancellationTokenSource.Token;
 
                 await webHost.RunAsync(compoundCancellationToken);
 

@@ -128,7 +128,8 @@ namespace Elvotix.Environment.TestTool.Software
             {
                 // A null controller, or a null address, passes straight on to KerberosClient. Only
                 // a global catalog controller is used.
-                string dcAddress = GetDomainController(domain)?.IPAddress;
+                using DomainController domainController = GetDomainController(domain);
+                string dcAddress = domainController?.IPAddress;
 
                 await using (FileStream keyTableStream = File.OpenRead(parameters.KeyTabFile))
                 {
@@ -167,10 +168,14 @@ namespace Elvotix.Environment.TestTool.Software
         {
             var directoryContext = new DirectoryContext(DirectoryContextType.Domain, domain);
             // FindAll returns an untyped collection, so Cast is needed before LINQ can be used.
-            // FirstOrDefault returns null when no controller is a global catalog.
-            var controllers = DomainController.FindAll(directoryContext)
-                                              .Cast<DomainController>()
-                                              .FirstOrDefault(controller => controller.IsGlobalCatalog());
+            // FirstOrDefault returns null when no controller is a global catalog. The others are
+            // disposed here, and the caller disposes the one returned.
+            var domainControllers = DomainController.FindAll(directoryContext)
+                                                    .Cast<DomainController>()
+                                                    .ToArray();
+            var controllers = domainControllers.FirstOrDefault(controller => controller.IsGlobalCatalog());
+            foreach (var other in domainControllers.Where(controller => controller != controllers))
+                other.Dispose();
 
             return controllers;
         }

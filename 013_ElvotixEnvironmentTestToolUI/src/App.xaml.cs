@@ -51,14 +51,16 @@ namespace Elvotix.Environment.TestTool.UI
         
         /// <summary>
         /// The dispatcher handler stays hooked until the host has stopped, so errors raised while
-        /// stopping are still handled.
+        /// stopping are still handled. Stopping and disposing are waited for here, since the
+        /// process ends as soon as OnExit returns.
         /// </summary>
-        protected override async void OnExit(ExitEventArgs e)
+        protected override void OnExit(ExitEventArgs e)
         {
             try
             {
-                await _host.StopAsync()
-                           .ConfigureAwait(true);
+                _host.StopAsync()
+                     .GetAwaiter()
+                     .GetResult();
 
                 DispatcherUnhandledException -= OnDispatcherUnhandledException;
 
@@ -70,8 +72,10 @@ namespace Elvotix.Environment.TestTool.UI
                 // the async path is preferred when the host offers it.
                 if (_host is IAsyncDisposable disposable)
                 {
-                    await disposable.DisposeAsync()
-                                    .ConfigureAwait(true);
+                    disposable.DisposeAsync()
+                              .AsTask()
+                              .GetAwaiter()
+                              .GetResult();
                 }
                 else
                 {

@@ -20,7 +20,7 @@ namespace Aspose.Cells
             throw new InvalidOperationException("The Aspose.Cells stand-in takes no licence.");
     }
 
-    public sealed class Workbook
+    public sealed class Workbook : IDisposable
     {
         private readonly List<Style> _styles = new();
         private Style _defaultStyle;
@@ -72,6 +72,8 @@ namespace Aspose.Cells
             package.Position = 0;
             package.CopyTo(stream);
         }
+
+        public void Dispose() => Book.Dispose();
     }
 
     public sealed class WorksheetCollection : IEnumerable<Worksheet>

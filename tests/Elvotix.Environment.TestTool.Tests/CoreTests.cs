@@ -1,5 +1,9 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
+using System.Runtime.Loader;
 using System.Threading;
 using System.Threading.Tasks;
 using Elvotix.Environment.TestTool.Application.Common.ExceptionHandling;
@@ -41,6 +45,38 @@ namespace Elvotix.Environment.TestTool.Tests
             Assert.Equal("Hardware", Assert.Single(testCases.Select(testCase => testCase.TestInfo.Category).Distinct()).Title);
             Assert.Equal(2, ((CpuParameters) testCases.Find<CpuTest>().Parameters).MinCoresCount);
             Assert.Equal(4, ((MemoryParameters) testCases.Find<MemoryTest>().Parameters).MinMemorySize);
+        }
+
+        [Fact]
+        public async Task Discovery_skips_the_types_of_a_source_that_cannot_load_and_keeps_the_other_sources()
+        {
+            // A plug-in whose only type derives from a type of an assembly that is nowhere to load.
+            var missing = new PersistedAssemblyBuilder(new AssemblyName("Elvotix.Missing"), typeof(object).Assembly);
+            missing.DefineDynamicModule("Elvotix.Missing").DefineType("Base", TypeAttributes.Public).CreateType();
+            using var missingImage = new MemoryStream();
+            missing.Save(missingImage);
+            missingImage.Position = 0;
+            var baseType = new AssemblyLoadContext("missing", isCollectible: true).LoadFromStream(missingImage).GetType("Base");
+            var broken = new PersistedAssemblyBuilder(new AssemblyName("Elvotix.Broken"), typeof(object).Assembly);
+            broken.DefineDynamicModule("Elvotix.Broken").DefineType("Derived", TypeAttributes.Public, baseType).CreateType();
+            var brokenPath = Path.Combine(Directory.CreateTempSubdirectory("elvotix-").FullName, "Elvotix.Broken.dll");
+            broken.Save(brokenPath);
+            Func<AssemblyLoadContext, AssemblyName, Assembly> resolve = (context, name) => name.Name == "Elvotix.Broken" ? context.LoadFromAssemblyPath(brokenPath) : null;
+            AssemblyLoadContext.Default.Resolving += resolve;
+            try
+            {
+                using var host = TestHost.Create(settings =>
+                {
+                    HardwareOnly(settings);
+                    settings["TestSources"] = new JArray("Elvotix.Broken", typeof(CpuTest).Assembly.GetName().Name);
+                });
+
+                Assert.Equal(3, (await host.DiscoverAsync()).Length);
+            }
+            finally
+            {
+                AssemblyLoadContext.Default.Resolving -= resolve;
+            }
         }
 
         [Theory]

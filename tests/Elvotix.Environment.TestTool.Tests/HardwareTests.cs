@@ -2,6 +2,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Elvotix.Environment.TestTool.Domain.Execution.Enums;
 using Elvotix.Environment.TestTool.Hardware;
+using Elvotix.Environment.TestTool.Platform.Runtime;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace Elvotix.Environment.TestTool.Tests
@@ -19,6 +21,17 @@ namespace Elvotix.Environment.TestTool.Tests
             Assert.Equal(TestOutcome.Passed, passed.Outcome);
             Assert.Equal(TestOutcome.Failed, failed.Outcome);
             Assert.Contains(passed.Messages, message => message.Text.Contains($"Cores: {System.Environment.ProcessorCount}"));
+        }
+
+        [Fact]
+        public async Task The_launcher_that_asks_wmic_ends_the_input_of_a_child_that_reads_it_to_the_end()
+        {
+            using var host = TestHost.Create();
+
+            var result = await host.Services.GetRequiredService<IProcessLauncher>().LaunchAsync("cat", "", timeout: 3000);
+
+            Assert.True(result.Completed);
+            Assert.Equal(0, result.ExitCode);
         }
 
         [Fact]

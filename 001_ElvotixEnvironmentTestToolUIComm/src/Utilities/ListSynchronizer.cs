@@ -78,7 +78,7 @@ namespace Elvotix.Environment.TestTool.UI.Common.Utilities
             for (int i = 0; i < count; ++i)
             {
                 var index = e.NewStartingIndex + i;
-                var item = ConvertItem(e.NewItems[i]);
+                var item = ConvertItem(list, e.NewItems[i]);
 
                 if (index > list.Count)
                 {
@@ -143,7 +143,10 @@ namespace Elvotix.Environment.TestTool.UI.Common.Utilities
             return !secondEnumerator.MoveNext();
         }
 
-        private object? ConvertItem(object? item) => _itemConverter is not null
+        /// <summary>
+        /// Only items going into the target list are converted; the target's own items already are.
+        /// </summary>
+        private object? ConvertItem(IList list, object? item) => _itemConverter is not null && ReferenceEquals(list, _targetList)
             ? _itemConverter(item!)
             : item;
 
@@ -208,7 +211,7 @@ namespace Elvotix.Environment.TestTool.UI.Common.Utilities
 
             foreach (var item in sourceList)
             {
-                var converted = ConvertItem(item);
+                var converted = ConvertItem(targetList, item);
                 targetList.Add(converted);
             }
 

@@ -74,7 +74,7 @@ namespace Elvotix.Environment.TestTool.Reporting.Excel
 		/// <inheritdoc />
 		public Task ExportAsync(TestSessionResult result, Stream stream, CancellationToken cancellationToken = default)
 		{
-			var workbook = new Workbook();
+			using var workbook = new Workbook();
 			AddSharedStyles(workbook);
 
 			// A new workbook normally already holds one sheet, which is reused and renamed instead

@@ -382,7 +382,7 @@ internal sealed class TestSessionPdfReportBuilder
         // before each read.
         reportStream.Seek(0, SeekOrigin.Begin);
 
-        var workbook = new Aspose.Cells.Workbook(reportStream);
+        using var workbook = new Aspose.Cells.Workbook(reportStream);
 
         var worksheet = workbook.Worksheets["Test summary"];
 
@@ -396,7 +396,7 @@ internal sealed class TestSessionPdfReportBuilder
             chart.ToPdf(document);
 
             document.Seek(0, SeekOrigin.Begin);
-            var documentReader = new Aspose.Pdf.Document(document);
+            using var documentReader = new Aspose.Pdf.Document(document);
 
             // Aspose.Pdf page numbering starts at 1, so this is the first and only page the chart
             // was rendered to.

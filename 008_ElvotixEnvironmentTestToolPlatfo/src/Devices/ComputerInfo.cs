@@ -84,7 +84,7 @@ namespace Elvotix.Environment.TestTool.Platform.Devices
         {
             // Stays at zero bytes when wmic fails or the key is absent, so callers cannot tell a
             // failed query from no memory.
-            var result = ByteSize.MinValue;
+            var result = new ByteSize(0);
             if (GetWmiValues(OsComponent, TotalVisibleMemorySizeKey).TryGetValue(TotalVisibleMemorySizeKey, out var value))
             {
                 // wmic reports this value in kilobytes, so 16777216 becomes 16 GB. A non-numeric

@@ -33,8 +33,8 @@ namespace Elvotix.Environment.TestTool.Platform.Runtime
                 process.StartInfo.WorkingDirectory = workingDirectory;
                 // Shell execution must be off for stream redirection to work.
                 process.StartInfo.UseShellExecute = false;
-                // Stdin is redirected so a child waiting on input, as wmic can, does not block on
-                // the console.
+                // Stdin is redirected, and closed once the child starts, so a child that reads its
+                // input to the end, as wmic does, gets end of input instead of waiting on the console.
                 process.StartInfo.RedirectStandardInput = true;
                 process.StartInfo.RedirectStandardOutput = true;
                 process.StartInfo.RedirectStandardError = true;
@@ -85,6 +85,8 @@ namespace Elvotix.Environment.TestTool.Platform.Runtime
                 }
                 if (isStarted)
                 {
+                    process.StandardInput.Close();
+
                     // Start async read.
                     process.BeginOutputReadLine();
                     process.BeginErrorReadLine();

@@ -82,10 +82,19 @@ namespace Elvotix.Environment.TestTool.Application.Discovery
             if (TryLoadAssembly(testSource, out var assembly))
             {
                 var testCategoryInfo = new TestCategoryInfo(assembly);
-                // GetTypes throws if a type in the assembly cannot be loaded, and that exception
-                // is not caught in this method.
-                var assemblyTypes = assembly.GetTypes();
-                
+                // GetTypes throws if a type in the assembly cannot be loaded, for example when a
+                // dependency is missing; the types that did load are still scanned.
+                Type[] assemblyTypes;
+                try
+                {
+                    assemblyTypes = assembly.GetTypes();
+                }
+                catch (ReflectionTypeLoadException exception)
+                {
+                    _logger.LogWarning(DiscoveryAssemblyFailed, exception, "Failed to load some types of assembly '{Assembly}'", testSource);
+                    assemblyTypes = exception.Types.Where(type => type is not null).ToArray();
+                }
+
                 foreach (var type in assemblyTypes)
                 {
                     if (TestInfo.IsTest(type))

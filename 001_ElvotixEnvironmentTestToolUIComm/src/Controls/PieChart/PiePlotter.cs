@@ -247,6 +247,13 @@ namespace Elvotix.Environment.TestTool.UI.Common.Controls.PieChart
                 item.Changed += OnPieSliceChanged;
             }
 
+            protected override void SetItem(int index, PieSliceDefinition item)
+            {
+                Items[index].Changed -= OnPieSliceChanged;
+                base.SetItem(index, item);
+                item.Changed += OnPieSliceChanged;
+            }
+
             protected override void RemoveItem(int index)
             {
                 // Unsubscribe while the item is still reachable by index, so removed definitions

@@ -94,9 +94,12 @@ namespace Elvotix.Environment.TestTool.UI.Common.Interactivity.Assists
             }
             else
             {
-                // This also clears a tooltip binding the caller set before AutoTooltip was turned
-                // on.
-                BindingOperations.ClearBinding(textBlock, FrameworkElement.ToolTipProperty);
+                // Only the tooltip binding set above, to the TextBlock itself, is cleared; one the
+                // caller set is kept.
+                if (BindingOperations.GetBinding(textBlock, FrameworkElement.ToolTipProperty)?.Source == textBlock)
+                {
+                    BindingOperations.ClearBinding(textBlock, FrameworkElement.ToolTipProperty);
+                }
 
                 BindingOperations.ClearBinding(textBlock, ToolTipService.IsEnabledProperty);
             }

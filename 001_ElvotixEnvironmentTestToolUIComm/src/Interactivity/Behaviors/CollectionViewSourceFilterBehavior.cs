@@ -34,18 +34,29 @@ namespace Elvotix.Environment.TestTool.UI.Common.Interactivity.Behaviors
             base.OnAttached();
 
             AssociatedObject.Filter += OnCollectionViewSourceFilter;
+
+            if (Filter is not null)
+            {
+                Filter.Refresh += OnFilterRefresh;
+            }
         }
 
         protected override void OnDetaching()
         {
             AssociatedObject.Filter -= OnCollectionViewSourceFilter;
 
+            // A detached behavior is no longer kept alive or refreshed by its filter.
+            if (Filter is not null)
+            {
+                Filter.Refresh -= OnFilterRefresh;
+            }
+
             base.OnDetaching();
         }
 
         /// <summary>
         /// Handlers move from the old filter to the new one so a replaced filter can no longer
-        /// refresh this view.
+        /// refresh this view; before attaching, OnAttached subscribes instead.
         /// </summary>
         protected virtual void OnFilterPropertyChanged(ICollectionViewSourceFilter? oldFilter,
                                                        ICollectionViewSourceFilter? newFilter)
@@ -55,17 +66,16 @@ namespace Elvotix.Environment.TestTool.UI.Common.Interactivity.Behaviors
                 oldFilter.Refresh -= OnFilterRefresh;
             }
 
-            if (newFilter is not null)
+            if (newFilter is not null && AssociatedObject is not null)
             {
                 newFilter.Refresh += OnFilterRefresh;
             }
 
-            // Also runs when Filter is set before attaching; the call needs AssociatedObject to be
-            // set.
+            // Also runs when Filter is set before attaching, when there is no view to refresh yet.
             Refresh();
         }
 
-        private void Refresh() => AssociatedObject.View?.Refresh();
+        private void Refresh() => AssociatedObject?.View?.Refresh();
 
         private void OnFilterRefresh(object? sender, EventArgs e) => Refresh();
 

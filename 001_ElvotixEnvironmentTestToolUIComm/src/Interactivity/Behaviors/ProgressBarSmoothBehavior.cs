@@ -48,10 +48,11 @@ namespace Elvotix.Environment.TestTool.UI.Common.Interactivity.Behaviors
             // mid-animation restarts from the old target.
             var animation = new DoubleAnimation(oldValue, newValue, Duration);
             
-            // Compose keeps the running animation and blends the new one in, which avoids a
-            // visible jump.
-            AssociatedObject.BeginAnimation(RangeBase.ValueProperty, animation,
-                                            HandoffBehavior.Compose);
+            // The animation runs from the old value, so SnapshotAndReplace shows no jump either, and
+            // it drops the previous clock instead of keeping every one composed. Before attaching
+            // or after detaching there is no bar to animate.
+            AssociatedObject?.BeginAnimation(RangeBase.ValueProperty, animation,
+                                             HandoffBehavior.SnapshotAndReplace);
         }
 
         private static void OnValuePropertyChanged(DependencyObject dependencyObject,

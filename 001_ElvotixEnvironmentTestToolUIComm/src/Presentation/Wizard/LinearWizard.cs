@@ -83,14 +83,17 @@ namespace Elvotix.Environment.TestTool.UI.Common.Presentation.Wizard
             var potential = CurrentStepNode.Previous;
 
             // Transient steps are skipped when going back. If every earlier step is transient,
-            // potential ends as null.
+            // or there is none, the current step stays.
             while (potential is not null
                    && potential.Value!.IsTransient)
             {
                 potential = potential.Previous;
             }
 
-            CurrentStepNode = potential!;
+            if (potential is null)
+                return;
+
+            CurrentStepNode = potential;
         }
 
         public override void GoNext()
@@ -101,8 +104,9 @@ namespace Elvotix.Environment.TestTool.UI.Common.Presentation.Wizard
                 return;
 
             // The current step's result is handed to the next step before the current node moves,
-            // since Advance reads CurrentStep.
-            Advance(potential.Value!);
+            // since Advance reads CurrentStep; a step that rejects it is not entered.
+            if (!Advance(potential.Value!))
+                return;
 
             CurrentStepNode = potential;
         }

@@ -28,10 +28,10 @@ namespace Elvotix.Environment.TestTool.UI.Presentation.Models
             get => _filePath;
             set
             {
-                if (SetProperty(ref _filePath, value))
+                if (SetProperty(ref _filePath, value) && Exporter is not null)
                 {
-                    // Re-applies the extension after every change. The recursive set ends because
-                    // the second ChangeExtension gives the same string.
+                    // Re-applies the exporter's extension after every change. The recursive set
+                    // ends because the second ChangeExtension gives the same string.
                     UpdateFilePath();
                 }
             }
@@ -63,8 +63,8 @@ namespace Elvotix.Environment.TestTool.UI.Presentation.Models
 
         private void UpdateFilePath()
         {
-            // With no exporter the extension is stripped, for example "report.html" becomes
-            // "report".
+            // When the exporter is cleared the extension is stripped once, for example
+            // "report.html" becomes "report".
             FilePath = Path.ChangeExtension(FilePath, Exporter?.Extension);
         }
     }

@@ -96,6 +96,15 @@ namespace Elvotix.Environment.TestTool.UI.Presentation.ViewModels
                 return testCaseCategories.SelectMany(d => d.TestCases);
             }).ContinueWith(task =>
                 {
+                    // A failed discovery ends the loading and is tried again on the next Assign.
+                    if (task.IsFaulted)
+                    {
+                        _isLoaded = false;
+                        IsLoading = false;
+                        MessageQueue.Enqueue("Failed to discover tests", "OK", () => { }, true);
+                        return;
+                    }
+
                     var testCases = task.Result.ToArray();
                     foreach (var testCase in testCases)
                     {

@@ -103,13 +103,7 @@ namespace Elvotix.Environment.TestTool.UI.Presentation.ViewModels
 
         private async Task ExportAsync(TestSessionResult result, TestSessionResultExportOptions options)
         {
-            // The existing file is deleted before the exporter is checked, so a null exporter
-            // still removes it.
             var file = new FileInfo(options.FilePath);
-            if (file.Exists)
-            {
-                file.Delete(); // user already confirmed to overwrite
-            }
 
             var exporter = options.Exporter;
             if (exporter is null)
@@ -124,6 +118,13 @@ namespace Elvotix.Environment.TestTool.UI.Presentation.ViewModels
 
             // The position has to go back to the start, or CopyToAsync would copy nothing.
             memoryStream.Seek(0, SeekOrigin.Begin);
+
+            // The existing file is deleted only once the report is built, so a missing or failing
+            // exporter leaves it in place.
+            if (file.Exists)
+            {
+                file.Delete(); // user already confirmed to overwrite
+            }
 
             await using var fileStream = file.OpenWrite();
             await memoryStream.CopyToAsync(fileStream);
@@ -174,14 +175,15 @@ namespace Elvotix.Environment.TestTool.UI.Presentation.ViewModels
                     await Task.Run(() => ExportAsync(TestSessionResult, options));
                 }
 
-                // Set only after a successful export; on an IOException the flag stays false, yet
-                // the method still returns true so closing goes on.
-                _wasExported = true;
+                // Set only after a successful export with an exporter; a failed export leaves the
+                // flag false and returns false, so closing stops and the results are kept.
+                _wasExported = options.Exporter is not null;
             }
-            catch (IOException)
+            catch (Exception exception) when (exception is IOException or UnauthorizedAccessException)
             {
                 MessageQueue.Enqueue($"Cannot access the file {options.FilePath}. " +
                     $"You may not have the appropriate permissions or the file is being used by another program.", "OK", () => { }, true);
+                return false;
             }
 
             return true;
