@@ -154,11 +154,11 @@ namespace Elvotix.Environment.TestTool.UI.Common.Controls.PieChart
             Canvas.Children.Clear();
 
             // Size comes from ActualWidth alone, less a PushOut margin on each side. E.g. width
-            // 220 and PushOut 10 give diameter 100, center 110 and, with HoleSize 0.3, holeRadius
+            // 220 and PushOut 10 give radius 100, center 110 and, with HoleSize 0.3, holeRadius
             // 30.
-            var diameter = (ActualWidth - (PushOut * 2)) / 2;
-            var holeRadius = diameter * HoleSize;
-            var center = diameter + PushOut;
+            var radius = (ActualWidth - (PushOut * 2)) / 2;
+            var holeRadius = radius * HoleSize;
+            var center = radius + PushOut;
 
             var sum = SliceDefinitions.Sum(s => s.Value);
 
@@ -174,7 +174,7 @@ namespace Elvotix.Environment.TestTool.UI.Common.Controls.PieChart
                 {
                     CenterX = center,
                     CenterY = center,
-                    Radius = diameter,
+                    Radius = radius,
                     InnerRadius = holeRadius,
                     WedgeAngle = wedgeAngle,
                     RotationAngle = rotationAngle,
