@@ -28,8 +28,7 @@ namespace Elvotix.Environment.TestTool.UI.Common.WeakEventManagers
                     SetCurrentManager(managerType, manager);
                 }
 
-                return manager
-                    ;
+                return manager;
             }
         }
 
