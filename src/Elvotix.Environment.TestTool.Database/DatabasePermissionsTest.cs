@@ -96,8 +96,8 @@ namespace Elvotix.Environment.TestTool.Database
 
                 // Wraps the connection that is already open, so SMO reuses the chosen
                 // authentication instead of building its own login.
-                var serverConnection = new global::Microsoft.SqlServer.Management.Common.ServerConnection(connection);
-                var server = new global::Microsoft.SqlServer.Management.Smo.Server(serverConnection);
+                var serverConnection = new ServerConnection(connection);
+                var server = new Server(serverConnection);
 
                 // A null database name becomes an empty string so the indexer gets a key; that
                 // lookup is expected to find nothing, which leads to the warning below.
@@ -163,7 +163,7 @@ namespace Elvotix.Environment.TestTool.Database
             }
         }
 
-        private void DisplayServerRoles(global::Microsoft.SqlServer.Management.Smo.Login login)
+        private void DisplayServerRoles(Login login)
         {
             var roles = login.ListMembers();
             if (roles.Count > 0)
@@ -181,7 +181,7 @@ namespace Elvotix.Environment.TestTool.Database
             }
         }
 
-        private void DisplayDatabaseRoles(Database database, global::Microsoft.SqlServer.Management.Smo.Login login)
+        private void DisplayDatabaseRoles(Database database, Login login)
         {
             try
             {
