@@ -371,7 +371,7 @@ namespace Elvotix.Environment.TestTool.Database
                               && canInsert == true
                               && canUpdate == true
                               && canDelete == true;
-            AddMessage(passed ? TestMessageType.Success : TestMessageType.Error, output.ToString(), "Table" + " permissions");
+            AddMessage(passed ? TestMessageType.Success : TestMessageType.Error, output.ToString(), nameof(Table) + " permissions");
         }
 
         private async Task<bool> CheckTableSelectPermissions(SqlConnection connection, string tableName,
