@@ -173,11 +173,11 @@ namespace Elvotix.Environment.TestTool.Software
             var domainControllers = DomainController.FindAll(directoryContext)
                                                     .Cast<DomainController>()
                                                     .ToArray();
-            var controllers = domainControllers.FirstOrDefault(controller => controller.IsGlobalCatalog());
-            foreach (var other in domainControllers.Where(controller => controller != controllers))
+            var globalCatalog = domainControllers.FirstOrDefault(controller => controller.IsGlobalCatalog());
+            foreach (var other in domainControllers.Where(controller => controller != globalCatalog))
                 other.Dispose();
 
-            return controllers;
+            return globalCatalog;
         }
     }
 }
