@@ -63,20 +63,20 @@ namespace Elvotix.Environment.TestTool.Software
         {
             // The empty value name reads the key's default value. The current-user entry is tried
             // first and takes precedence over the machine-wide one.
-            string optInPath = Convert.ToString(Registry.GetValue(
-                                                    "HKEY_CURRENT_USER\\Software\\Microsoft\\Windows\\CurrentVersion\\App Paths\\chrome.exe",
-                                                    "",
-                                                    null));
+            string chromePath = Convert.ToString(Registry.GetValue(
+                                                     "HKEY_CURRENT_USER\\Software\\Microsoft\\Windows\\CurrentVersion\\App Paths\\chrome.exe",
+                                                     "",
+                                                     null));
 
-            if (String.IsNullOrWhiteSpace(optInPath))
+            if (String.IsNullOrWhiteSpace(chromePath))
             {
-                optInPath = Convert.ToString(Registry.GetValue(
-                                                 "HKEY_LOCAL_MACHINE\\Software\\Microsoft\\Windows\\CurrentVersion\\App Paths\\chrome.exe",
-                                                 "",
-                                                 null));
+                chromePath = Convert.ToString(Registry.GetValue(
+                                                  "HKEY_LOCAL_MACHINE\\Software\\Microsoft\\Windows\\CurrentVersion\\App Paths\\chrome.exe",
+                                                  "",
+                                                  null));
             }
 
-            return optInPath;
+            return chromePath;
         }
     }
 }
