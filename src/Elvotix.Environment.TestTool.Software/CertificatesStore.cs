@@ -25,11 +25,9 @@ namespace Elvotix.Environment.TestTool.Software
                 // OpenExistingOnly throws instead of creating a store that does not exist.
                 store.Open(OpenFlags.OpenExistingOnly);
 
-                var certificates = store.Certificates.OfType<X509Certificate2>()
-                                        .Select(certificate => new CertificateDescriptor(certificate))
-                                        .ToList();
-
-                return certificates;
+                return store.Certificates.OfType<X509Certificate2>()
+                            .Select(certificate => new CertificateDescriptor(certificate))
+                            .ToList();
             }
         }
     }
