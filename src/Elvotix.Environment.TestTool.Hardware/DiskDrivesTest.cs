@@ -69,8 +69,8 @@ namespace Elvotix.Environment.TestTool.Hardware
                 // A fixed precision of F1 keeps the columns the same width. For example, 476.94 GB
                 // is shown as "476.9".
                 messageText.AppendLine().Append(drive.Name + "\t " +
-                                                $"{drive.TotalSize.Gigabytes:F1}{"\t"}{"\t"} " +
-                                                $"{drive.AvailableFreeSpace.Gigabytes:F1}{"\t"}{"\t"} " +
+                                                $"{drive.TotalSize.Gigabytes:F1}\t\t " +
+                                                $"{drive.AvailableFreeSpace.Gigabytes:F1}\t\t " +
                                                 $"{(drive.IsSystem ? "System" : string.Empty)}");
             }
 
