@@ -12,6 +12,8 @@ using Elvotix.Environment.TestTool.Domain.Exceptions;
 using Elvotix.Environment.TestTool.Domain.Models;
 using Microsoft.Extensions.Logging;
 
+using static Elvotix.Environment.TestTool.Application.Logging.LoggingEvents;
+
 namespace Elvotix.Environment.TestTool.Application.Execution
 {
     /// <summary>
@@ -76,7 +78,7 @@ namespace Elvotix.Environment.TestTool.Application.Execution
             TestOutcome testOutcome;
             try
             {
-                Logger.LogDebug(4000, "Starting to run test '{Test}'", testCase.TestInfo.Id);
+                Logger.LogDebug(RunTestStarting, "Starting to run test '{Test}'", testCase.TestInfo.Id);
 
                 recorder.RecordStart(testCase);
                 // Creation and execution run on the thread pool so a test that blocks
@@ -89,7 +91,7 @@ namespace Elvotix.Environment.TestTool.Application.Execution
                     });
 
                 testOutcome = GetTestOutcome(testResponse);
-                Logger.LogDebug(4001, "The running of test '{Test}' is completed", testCase.TestInfo.Id);
+                Logger.LogDebug(RunTestCompleted, "The running of test '{Test}' is completed", testCase.TestInfo.Id);
             }
             catch (TestRunException exception)
             {
@@ -132,7 +134,7 @@ namespace Elvotix.Environment.TestTool.Application.Execution
 
             void LogException(Exception exception)
             {
-                Logger.LogWarning(4002, exception, "Failed to run test '{Test}'", testCase.TestInfo.Id);
+                Logger.LogWarning(RunTestFailed, exception, "Failed to run test '{Test}'", testCase.TestInfo.Id);
             }
         }
 

@@ -6,6 +6,8 @@ using Elvotix.Environment.TestTool.Domain.Execution;
 using Elvotix.Environment.TestTool.Domain.Exceptions;
 using Microsoft.Extensions.Logging;
 
+using static Elvotix.Environment.TestTool.Application.Logging.LoggingEvents;
+
 namespace Elvotix.Environment.TestTool.Application.Execution
 {
     /// <summary>
@@ -34,7 +36,7 @@ namespace Elvotix.Environment.TestTool.Application.Execution
         /// <inheritdoc />
         public virtual ITest Create(TestCase testCase)
         {
-            Logger.LogDebug(2000, "Starting to create test '{Test}'", testCase.TestInfo.Id);
+            Logger.LogDebug(CreateTestStarting, "Starting to create test '{Test}'", testCase.TestInfo.Id);
 
             try
             {
@@ -51,12 +53,12 @@ namespace Elvotix.Environment.TestTool.Application.Execution
                     property?.SetValue(testInstance, testCase.Parameters);
                 }
 
-                Logger.LogDebug(2001, "The creation of test '{Test}' is completed", testCase.TestInfo.Id);
+                Logger.LogDebug(CreateTestCompleted, "The creation of test '{Test}' is completed", testCase.TestInfo.Id);
                 return testInstance;
             }
             catch (Exception exception)
             {
-                Logger.LogWarning(2002, exception, "Failed to create test '{Test}'", testCase.TestInfo.Id);
+                Logger.LogWarning(CreateTestFailed, exception, "Failed to create test '{Test}'", testCase.TestInfo.Id);
 
                 // Any creation failure is rethrown as TestException so the runner reports its
                 // message as a test error.

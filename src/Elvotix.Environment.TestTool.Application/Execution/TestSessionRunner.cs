@@ -9,6 +9,8 @@ using Elvotix.Environment.TestTool.Domain.Execution.Enums;
 using Elvotix.Environment.TestTool.Domain.Execution.Models;
 using Microsoft.Extensions.Logging;
 
+using static Elvotix.Environment.TestTool.Application.Logging.LoggingEvents;
+
 namespace Elvotix.Environment.TestTool.Application.Execution
 {
     /// <summary>
@@ -36,7 +38,7 @@ namespace Elvotix.Environment.TestTool.Application.Execution
         /// <inheritdoc />
         public async Task<TestSessionResult> RunAsync(TestSession session, CancellationToken cancellationToken = default)
         {
-            _logger.LogDebug(3000, "Starting to run test session '{Session}'", session.Name);
+            _logger.LogDebug(RunTestSessionStarting, "Starting to run test session '{Session}'", session.Name);
 
             session.State = TestSessionState.InProgress;
             // Materialised once so the reset loop and the runner see the same test case instances.
@@ -54,13 +56,13 @@ namespace Elvotix.Environment.TestTool.Application.Execution
             try
             {
                 await _runner.RunAsync(testSuite, recorder, cancellationToken);
-                _logger.LogDebug(3001, "The running of test session '{Session}' is completed", session.Name);
+                _logger.LogDebug(RunTestSessionCompleted, "The running of test session '{Session}' is completed", session.Name);
             }
             catch (Exception exception)
             {
                 // Runner failures are logged and swallowed; the session still completes and
                 // returns whatever results were recorded before the failure.
-                _logger.LogWarning(3002, exception, "Failed to run test session '{Session}'", session.Name);
+                _logger.LogWarning(RunTestSessionFailed, exception, "Failed to run test session '{Session}'", session.Name);
             }
             finally
             {
