@@ -35,13 +35,11 @@ namespace Elvotix.Environment.TestTool.Application
                 {
                     // Built through the activator rather than the container so its own constructor
                     // dependencies are resolved without registering the concrete runner types.
-                    var parallelTestRunner = activator.CreateInstance<ParallelTestRunner>();
-                    return parallelTestRunner;
+                    return activator.CreateInstance<ParallelTestRunner>();
                 }
                 else
                 {
-                    var defaultTestRunner = activator.CreateInstance<DefaultTestRunner>();
-                    return defaultTestRunner;
+                    return activator.CreateInstance<DefaultTestRunner>();
                 }
             });
             // Each session runner resolves its own ITestRunner through the factory above, because

@@ -72,12 +72,11 @@ namespace Elvotix.Environment.TestTool.Application.Execution
             timeTracker.Stop();
             // The recorded results may be fewer than the suite when the run stopped early, and
             // they are unordered because the bag keeps no insertion order.
-            var sessionResult = new TestSessionResult(session, recorder.TestSuite)
+            return new TestSessionResult(session, recorder.TestSuite)
             {
                 StartTime = timeTracker.StartTime,
                 Duration = timeTracker.Elapsed,
             };
-            return sessionResult;
         }
 
         private sealed class TestCaseResultAggregator : ITestRunRecorder
