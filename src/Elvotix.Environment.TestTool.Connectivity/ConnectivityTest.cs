@@ -22,7 +22,7 @@ namespace Elvotix.Environment.TestTool.Connectivity
         {
             // Host addresses are resolved once, on first use, and shared by every listener this
             // instance starts.
-            _hostIps = new Lazy<List<IPAddress>>(GetServerListenIpsAsync);
+            _hostIps = new Lazy<List<IPAddress>>(GetServerListenIps);
         }
 
         /// <summary>
@@ -41,7 +41,7 @@ namespace Elvotix.Environment.TestTool.Connectivity
                 })
                 .UseStartup<Startup>();
 
-        private static List<IPAddress> GetServerListenIpsAsync()
+        private static List<IPAddress> GetServerListenIps()
         {
             var list = Dns.GetHostAddresses(Dns.GetHostName())
                 .Where(ip =>
