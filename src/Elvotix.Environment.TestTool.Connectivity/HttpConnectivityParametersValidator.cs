@@ -1,5 +1,4 @@
 using FluentValidation;
-using PortRange = Elvotix.Environment.TestTool.Connectivity.ConnectivityParameters;
 using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using System.IO;
@@ -18,12 +17,12 @@ namespace Elvotix.Environment.TestTool.Connectivity
             // here.
             RuleFor(parameters => parameters.HttpPort)
                 .NotNull()
-                .InclusiveBetween(0, PortRange.MaxPortValue)
+                .InclusiveBetween(0, ConnectivityParameters.MaxPortValue)
                 .When(parameters => parameters.TestHttp)
                 .WithName("HTTP Port");
             RuleFor(parameters => parameters.HttpsPort)
                 .NotNull()
-                .InclusiveBetween(0, PortRange.MaxPortValue)
+                .InclusiveBetween(0, ConnectivityParameters.MaxPortValue)
                 .When(parameters => parameters.TestHttps)
                 .WithName("HTTPS Port");
             // A file path and password are required only for HTTPS with a certificate from a file.
