@@ -63,13 +63,13 @@ namespace Elvotix.Environment.TestTool.Connectivity
             // exchange may keep any stored port value.
             RuleFor(parameters => parameters.TcpPort)
                 .NotNull()
-                .InclusiveBetween(0, 65535)
+                .InclusiveBetween(0, ConnectivityParameters.MaxPortValue)
                 .When(parameters => parameters.TestTcp)
                 .WithName("TCP Port");
 
             RuleFor(parameters => parameters.TcpDuplexPort)
                 .NotNull()
-                .InclusiveBetween(0, 65535)
+                .InclusiveBetween(0, ConnectivityParameters.MaxPortValue)
                 .When(parameters => parameters.TestTcpDuplex)
                 .WithName("TCP (Duplex) Port");
 
