@@ -58,10 +58,10 @@ namespace Elvotix.Environment.TestTool.Connectivity
         {
             try
             {
-                if ( !System.IO.File.Exists( certificateFilePath ) )
+                if ( !File.Exists( certificateFilePath ) )
                     return false;
 
-                byte[] certificateBytes = System.IO.File.ReadAllBytes( certificateFilePath );
+                byte[] certificateBytes = File.ReadAllBytes( certificateFilePath );
                 // NetworkCredential is used only to turn the plain password into a SecureString
                 // for the certificate constructor.
                 NetworkCredential credentials = new NetworkCredential( string.Empty, certificatePassword );

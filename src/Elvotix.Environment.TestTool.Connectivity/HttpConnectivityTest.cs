@@ -209,7 +209,7 @@ namespace Elvotix.Environment.TestTool.Connectivity
 			{
                 // This path relies on the validator having already confirmed the file exists and
                 // opens with this password.
-                byte[] certificateBytes = System.IO.File.ReadAllBytes( parameters.CertificateFilePath );
+                byte[] certificateBytes = File.ReadAllBytes( parameters.CertificateFilePath );
                 NetworkCredential credentials = new NetworkCredential( string.Empty, parameters.CertificatePassword );
                 certificate = new X509Certificate2( certificateBytes,  credentials.SecurePassword );
 			}
