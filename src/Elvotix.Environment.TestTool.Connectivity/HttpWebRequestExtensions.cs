@@ -22,10 +22,7 @@ namespace Elvotix.Environment.TestTool.Connectivity
             {
                 try
                 {
-                    WebResponse result =
-                        await request.GetResponseAsync().ConfigureAwait(false);
-
-                    return (HttpWebResponse) result;
+                    return (HttpWebResponse) await request.GetResponseAsync().ConfigureAwait(false);
                 }
                 catch (WebException webException)
                 {
