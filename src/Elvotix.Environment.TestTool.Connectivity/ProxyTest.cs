@@ -25,8 +25,8 @@ namespace Elvotix.Environment.TestTool.Connectivity
                 int? proxyEnable = internetSettingsKey.GetValue("ProxyEnable", -1) as int?;
                 bool isProxyEnabled = proxyEnable == 1;
 
-                var test = new StringBuilder();
-                test.Append("Configured: " + (isProxyEnabled ? "Yes" : "No"));
+                var message = new StringBuilder();
+                message.Append("Configured: " + (isProxyEnabled ? "Yes" : "No"));
 
                 if (isProxyEnabled)
                 {
@@ -35,12 +35,12 @@ namespace Elvotix.Environment.TestTool.Connectivity
 
                     // Any non-blank ProxyOverride is reported as a local bypass, even if its list
                     // contains no local entry.
-                    test.AppendLine()
+                    message.AppendLine()
                          .AppendLine("Address: " + proxyServerValue)
                          .Append("Bypass proxy server for local addresses: " + (string.IsNullOrWhiteSpace(proxyOverrideValue) ? "No" : "Yes"));
                 }
 
-                AddInformationalMessage(test.ToString(), "Proxy server");
+                AddInformationalMessage(message.ToString(), "Proxy server");
             }
             return Task.CompletedTask;
         }
