@@ -384,11 +384,11 @@ internal sealed class TestSessionPdfReportBuilder
 
         using var workbook = new Aspose.Cells.Workbook(reportStream);
 
-        var worksheet = workbook.Worksheets["Test summary"];
+        var worksheet = workbook.Worksheets[TestSessionExcelExporter.TestSummaryWorksheetName];
 
         // A missing sheet or chart yields a null image, and the summary then simply omits the
         // chart cell.
-        var chart = worksheet?.Charts["summaryChart"];
+        var chart = worksheet?.Charts[TestSessionExcelExporter.SummaryChartName];
 
         if (chart != null)
         {
