@@ -76,10 +76,10 @@ internal sealed class TestSessionPdfReportBuilder
         var summaryPage = AddPage(document, true);
         var detailsPage = AddPage(document);
 
-        var link = FillTestDetails(detailsPage);
+        var testDetailsLinkMap = FillTestDetails(detailsPage);
         // The details page is filled first because the summary's "Details" links need the table
         // objects it creates; swapping these two calls would leave nothing to link to.
-        await FillTestSummary(summaryPage, link, cancellationToken);
+        await FillTestSummary(summaryPage, testDetailsLinkMap, cancellationToken);
 
         return document;
     }
