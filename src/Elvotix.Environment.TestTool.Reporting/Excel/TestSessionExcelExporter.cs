@@ -293,7 +293,7 @@ namespace Elvotix.Environment.TestTool.Reporting.Excel
 
 			// Upper-left row 10, column 0 to lower-right row 21, column 1; the size is then
 			// overridden in centimeters below.
-			var ci = summaryWorksheet.Charts.Add(Aspose.Cells.Charts.ChartType.Doughnut, 10, 0, 21, 1);
+			var ci = summaryWorksheet.Charts.Add(ChartType.Doughnut, 10, 0, 21, 1);
 			var chart = summaryWorksheet.Charts[ci];
 			chart.Name = SummaryChartName;
 			chart.ChartObject.Top = 1;
