@@ -13,7 +13,6 @@ using Elvotix.Environment.TestTool.UI.Common;
 using Elvotix.Environment.TestTool.UI.Common.Presentation.Wizard;
 using Elvotix.Environment.TestTool.UI.Services.Dialogs;
 using Prism.Commands;
-using TaskScheduler = System.Threading.Tasks.TaskScheduler;
 
 namespace Elvotix.Environment.TestTool.UI.Presentation.ViewModels
 {
