@@ -26,12 +26,12 @@ namespace Elvotix.Environment.TestTool.UI.Services.Dialogs
         private readonly IServiceProvider _services;
         private readonly Dictionary<string, Tuple<Type, Type>> _dialogRegistry;
 
-        public MaterialDialogService(IServiceProvider services, IReadOnlyDictionary<Type, Type> optionsRegistry)
+        public MaterialDialogService(IServiceProvider services, IReadOnlyDictionary<Type, Type> dialogRegistry)
         {
             _services = services;
             // Dialogs are looked up by the simple name of the view type, so two registered views
             // with the same class name in different namespaces make ToDictionary throw.
-            _dialogRegistry = optionsRegistry.ToDictionary(pair => pair.Key.Name, pair => Tuple.Create(pair.Key, pair.Value));
+            _dialogRegistry = dialogRegistry.ToDictionary(pair => pair.Key.Name, pair => Tuple.Create(pair.Key, pair.Value));
         }
 
         public void Show(string name, IDialogParameters parameters, Action<IDialogResult> callback)
