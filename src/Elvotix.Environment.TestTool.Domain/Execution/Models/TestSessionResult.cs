@@ -10,7 +10,7 @@ namespace Elvotix.Environment.TestTool.Domain.Execution.Models
         {
             TestSession = testSession ?? throw new ArgumentNullException(nameof(testSession));
             // Results are sorted by their case's Order, matching the session's execution order.
-            TestSuite = new List<TestCaseResult>(testSuite?.OrderBy(testCase => testCase.TestCase.Order)
+            TestSuite = new List<TestCaseResult>(testSuite?.OrderBy(result => result.TestCase.Order)
                                                            ?? throw new ArgumentNullException(nameof(testSuite)));
 
             // The summary is computed once, at this point. Later changes to a result's Outcome are
