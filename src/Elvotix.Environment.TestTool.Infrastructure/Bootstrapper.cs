@@ -117,7 +117,7 @@ namespace Elvotix.Environment.TestTool.Infrastructure
                 services.Configure<ApplicationSettings>(context.Configuration.GetSection(ApplicationSettings.Key));
                 // TestSettings is bound with non-public setters and can be written back to
                 // appsettings.json.
-                services.ConfigureWritable<TestSettings>(context.Configuration.GetSection("TestSettings"),
+                services.ConfigureWritable<TestSettings>(context.Configuration.GetSection(TestSettings.Key),
                                                          options => options.BindNonPublicProperties = true,
                                                          "appsettings.json");
                 services.AddTransient<ITestSettingsUpdater, TestSettingsUpdater>();
